@@ -60,7 +60,7 @@ namespace keypilot
 
             KP_USB_DEV[] kplist = new KP_USB_DEV[n];
             KP_RETURN res = KeyPilot.kpUSBGetDeviceList(kplist, n);
-            if (res != KP_RETURN.OK) {
+            if (res != KP_RETURN.KP_ERROR_OK) {
                 if (DeviceID >= 0) {
                     btnDisconnect_Click(this, null);
                 }
@@ -120,7 +120,7 @@ namespace keypilot
             // Reset first so a failed connect leaves "-" shown and the buttons unchanged.
             connectedKP.Text = "-";
             KP_RETURN res = KeyPilot.kpUSBConnectToDevice(DeviceID);
-            if (res == KP_RETURN.OK) {
+            if (res == KP_RETURN.KP_ERROR_OK) {
                 KP_USB_DEV kpdev = new KP_USB_DEV();
                 KeyPilot.kpUSBGetDevice(DeviceID, ref kpdev);
                 connectedKP.Text = kpdev.ToString();
@@ -245,6 +245,8 @@ namespace keypilot
             // 
             // btnClose
             // 
+            this.btnClose.DialogResult = System.Windows.Forms.DialogResult.Cancel;
+            this.btnClose.DialogResult = System.Windows.Forms.DialogResult.Cancel;
             this.btnClose.Dock = System.Windows.Forms.DockStyle.Bottom;
             this.btnClose.Location = new System.Drawing.Point(0, 134);
             this.btnClose.Name = "btnClose";
