@@ -152,7 +152,7 @@ namespace keypilot
                     statusBarText.Text = "Lese " + nrOfPages + " Datenseiten ein...";
                     pagesContent.Text = "";
 
-                    for (int page = 0;  page <= nrOfPages; page++)
+                    for (int page = 0;  page < nrOfPages; page++)
                     {
                         KeyPilot.kpUSBReadPageFromKey(m_kpDlg.DeviceID, page, arData, pageSize);
                         if (page > 0)
