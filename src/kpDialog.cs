@@ -246,7 +246,6 @@ namespace keypilot
             // btnClose
             // 
             this.btnClose.DialogResult = System.Windows.Forms.DialogResult.Cancel;
-            this.btnClose.DialogResult = System.Windows.Forms.DialogResult.Cancel;
             this.btnClose.Dock = System.Windows.Forms.DockStyle.Bottom;
             this.btnClose.Location = new System.Drawing.Point(0, 134);
             this.btnClose.Name = "btnClose";
