@@ -127,6 +127,9 @@ namespace keypilot
                 btnConnect.Enabled = false;
                 btnDisconnect.Enabled = true;
             }
+            else {
+                DeviceID = -1;
+            }
         }
 
         private void btnClose_Click(object sender_, EventArgs evArgs_)

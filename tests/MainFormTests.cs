@@ -167,6 +167,15 @@ namespace keypilot.Tests
             Assert.Equal("Kein KeyPilot verbunden", Status);
             Assert.Equal("-", Find<Label>("kpSerialNo").Text);
             Assert.False(Find<Button>("btnReadKey").Enabled || Find<Button>("btnReadPages").Enabled || Find<Button>("btnEventMode").Enabled);
+
+            // A reader unplugged after the scan fails to connect and leaves nothing connected.
+            UseDialog(dialog =>
+            {
+                WriteReaders(SecondReader);
+                DialogButton(dialog, "btnConnect").PerformClick();
+                Assert.Equal("-", DialogText(dialog, "connectedKP"));
+            });
+            Assert.Equal("Kein KeyPilot verbunden", Status);
         }
 
         [Fact]
