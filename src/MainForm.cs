@@ -154,14 +154,18 @@ namespace keypilot
 
                     for (int page = 0;  page < nrOfPages; page++)
                     {
-                        KeyPilot.kpUSBReadPageFromKey(m_kpDlg.DeviceID, page, arData, pageSize);
+                        KP_RETURN retVal = KeyPilot.kpUSBReadPageFromKey(m_kpDlg.DeviceID, page, arData, pageSize);
                         if (page > 0)
                             pagesContent.AppendText(Environment.NewLine);
                         // "d2" pads to two digits, so page 5 shows as "05". Page 100 widens to
                         // "100".
                         pagesContent.AppendText(page.ToString("d2") + ": ");
                         
-                        pagesContent.AppendText(byte2hexstring(arData, 4, " ", 16, Environment.NewLine+"    "));
+                        // A failed read is marked instead of showing the previous page's bytes again.
+                        if (retVal == KP_RETURN.KP_ERROR_OK)
+                            pagesContent.AppendText(byte2hexstring(arData, 4, " ", 16, Environment.NewLine+"    "));
+                        else
+                            pagesContent.AppendText("Seite kann nicht gelesen werden");
                     }
 
                     statusBarText.Text = "Inhaltsdaten eingelesen.";
