@@ -194,7 +194,7 @@ namespace keypilot
                 else if ((group1Size_ > 0) && (n != 0) && ((n % group1Size_) == 0))
                     s += group1Seperator_;
                 
-                s += String.Format("{0:X2} ", (int)data_[n]);
+                s += String.Format("{0:X2} ", data_[n]);
             }
             return s;
         }
