@@ -24,7 +24,7 @@ namespace keypilot
         private System.Windows.Forms.Label lbConnectedKP;
 
         /// <summary>
-        /// -1 means no key is connected.
+        /// -1 means no KeyPilot is connected.
         /// </summary>
         public int DeviceID {
             get { return _deviceID; }
@@ -49,8 +49,8 @@ namespace keypilot
             int n = KeyPilot.kpUSBGetNumberOfDevices();
             numKP.Text = n.ToString();
 
-            // With no keys, or if the list cannot be read, any open connection is dropped because
-            // its key cannot be listed.
+            // With no KeyPilots, or if the list cannot be read, any open connection is dropped
+            // because its KeyPilot cannot be listed.
             if (n <= 0) {
                 if (DeviceID >= 0) {
                     btnDisconnect_Click(this, null);
@@ -70,7 +70,7 @@ namespace keypilot
             int selectIndex = -1;
             for (int i=0; i < n; i++) {
                 int item = cbKpList.Items.Add(kplist[i]);
-                // Reselects the key that is still connected, so a rescan keeps the current
+                // Reselects the KeyPilot that is still connected, so a rescan keeps the current
                 // connection shown.
                 if (DeviceID >= 0 && kplist[i].deviceID == DeviceID) {
                     selectIndex = item;
@@ -84,8 +84,8 @@ namespace keypilot
                 catch (ArgumentOutOfRangeException) { }
             }
             else {
-                // The connected key is missing from the new list, so it is disconnected before the
-                // first entry is preselected.
+                // The connected KeyPilot is missing from the new list, so it is disconnected before
+                // the first entry is preselected.
                 if (DeviceID >= 0) {
                     btnDisconnect_Click(this, null);
                 }
